@@ -31,4 +31,44 @@ public class JobTests
         Assert.Equal(128, Go("GoalBall").GetComponent<Ball>().number);
         Assert.Contains("com.yoloogames.gaming.YolooEvents.onLevelStart(128)", AndroidJavaObject.Calls);
     }
+
+    [Fact]
+    public void Job02_AimAndDrop()
+    {
+        var play = new Play();
+        var held = Held;
+        play.Do("touch 540 960", "drag 640 960");
+        Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(640, 960, 0)).x, held.transform.position.x, 4);
+        Assert.Equal(held.transform.position.x, Running.line.transform.position.x, 4);
+        play.Do("drag 1240 960");
+        Assert.Equal(3.06f - 0.25f - 0.5f, held.transform.position.x, 4);
+        play.Do("drag 640 960", "drag 340 960", "drag 140 960");
+        Assert.Equal(-3.06f + 0.25f + 0.5f, held.transform.position.x, 4);
+        play.Do("release");
+        Assert.Equal("Ball", held.name);
+        Assert.Equal(0, held.transform.position.z);
+        Assert.False(Running.line.activeSelf);
+    }
+
+    [Fact]
+    public void Job03_LandAndMerge()
+    {
+        var play = new Play();
+        var first = Held;
+        play.Drop("Floor");
+        Assert.True(Held && Held != first);
+        var n = Held.number;
+        var below = play.Spawn(n, 1);
+        var log = play.Drop(Id(below).ToString());
+        Assert.False(below);
+        var merged = Assert.Single(Balls(2 * n));
+        Assert.Equal(1, merged.transform.position.x, 4);
+        Assert.Equal("当前分数 10", Text("ScoreText"));
+        Assert.Contains("[audio] Combine", log);
+        Assert.Contains("[vibrate] 200 ms", log);
+        var other = play.Spawn(Held.number * 4, -1);
+        play.Drop(Id(other).ToString());
+        Assert.True(other);
+        Assert.Equal("当前分数 10", Text("ScoreText"));
+    }
 }

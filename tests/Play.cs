@@ -37,8 +37,8 @@ public class Play
     public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
     public static GameObject Go(string path) { return GameObject.Find(path); }
     public static string Text(string path) { return Go(path).GetComponent<TMPro.TextMeshProUGUI>().text; }
-    public static Game Game { get { return Find<Game>(); } }
-    public static Ball Held { get { return Game.currentBall; } }
+    public static Game Running { get { return Find<Game>(); } }
+    public static Ball Held { get { return Running.currentBall; } }
     public static string Panel { get { var p = Find<GameViewController>().GetCurrentPanel(); return p ? p.name : null; } }
     public static int Id(Component c) { return c.gameObject.GetInstanceID(); }
     public static Ball[] Balls(int number) { return UnityEngine.Object.FindObjectsOfType<Ball>().Where(b => b.number == number && b.name != "GoalBall").ToArray(); }
@@ -46,7 +46,7 @@ public class Play
     /// <summary>A ball of the game's own making, resting at x on the floor.</summary>
     public Ball Spawn(int number, float x)
     {
-        var ball = Game.NewBall();
+        var ball = Running.NewBall();
         ball.Init(number, false);
         ball.transform.position = new Vector3(x, 0, 0);
         Do($"hit {Id(ball)} Floor");
