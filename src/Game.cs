@@ -219,6 +219,7 @@ public class Game : MonoBehaviour
 
         m_GameViewController.UpdateScore(m_Score, m_Exp);
         m_GameViewController.UpdateLevelText(Level);
+        m_GameViewController.UpdateTotalScore();
     }
 
     private void LevelUp()
@@ -266,6 +267,7 @@ public class Game : MonoBehaviour
         m_GameViewController.UpdateBalanceText();
         m_GameViewController.UpdateLevelText(Level);
         m_GameViewController.UpdateItemAmounts();
+        m_GameViewController.UpdateTotalScore();
     }
     
     private void SpawnGoalBall()
@@ -409,8 +411,7 @@ public class Game : MonoBehaviour
         // never does.
         if (UnityEngine.Random.Range(0, 99) < der)
         {
-            // m_Level is never assigned in the shown code, so this always passes 0.
-            NativeMethods.ClaimRedEnvelope("red_ingame", this.m_Level, "");
+            NativeMethods.ClaimRedEnvelope("red_ingame", Level, "");
         }
     }
 

@@ -22,7 +22,7 @@ public class WithdrawViewController : MonoBehaviour
     {
         // Clears every option, then selects the clicked one; includeInactive is needed because an
         // unselected marker is inactive and would otherwise not be found.
-        selects.ForEach(obj => obj.GetComponentInChildren<UEvent>().Unselect());
+        selects.ForEach(obj => obj.GetComponentInChildren<UEvent>(true).Unselect());
         button.GetComponentInChildren<UEvent>(true).Select();
     }
 
