@@ -59,4 +59,22 @@ public class Play
         var id = Id(Held);
         return Do("tap 540 960", $"hit {id} {onto}");
     }
+
+    /// <summary>Drops the held ball onto a ball of its number, then lets the merge throttle lapse.</summary>
+    public string Merge()
+    {
+        return Drop(Id(Spawn(Held.number, 1)).ToString()) + Do("wait 0.25");
+    }
+
+    /// <summary>Two resting balls of a number brought into contact.</summary>
+    public string Pair(int number)
+    {
+        return Do($"hit {Id(Spawn(number, -1))} {Id(Spawn(number, 1))}");
+    }
+
+    /// <summary>The native side reports a red envelope ready; the box's close button shows 2 s later.</summary>
+    public string RedBox(string direct = "0")
+    {
+        return Do("send Main HandleOnRedEnvelopeReady " + direct, "wait 2");
+    }
 }
