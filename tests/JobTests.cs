@@ -90,6 +90,7 @@ public class JobTests
         Assert.Equal("2", Text("LevelUpPanel/Level"));
         Assert.Equal("2<size=22>级</size>", Text("LevelText"));
         Assert.Equal("累积 400", Text("TotalScoreText"));
+        Assert.Equal(-600, Find<GameViewController>().fullFillBar.offsetMax.x);
         Assert.Contains("[ads] native ad shown", log);
         play.Do("answer CanShowInterstitial true");
         Assert.Contains("[ads] interstitial shown", play.Do("click LevelUpPanel/ConfirmBtn", "wait 0.1"));
@@ -236,7 +237,9 @@ public class JobTests
         Assert.Contains("[ads] banner shown at bottom", play.Do("click RedBoxResultPanel/CloseBtn", "wait 0.1"));
         play.RedBox();
         Assert.Contains("[ads] rewarded video played", play.Do("click RedBoxPanel/OpenBtn"));
-        play.Do("send Main HandleOnOpenRedEnvelopeSuccess 250", "click RedBoxResultPanel/WithdrawBtn");
+        play.Do("send Main HandleOnOpenRedEnvelopeSuccess 10150");
+        Assert.Equal("再赚取0.00元即可提现", Text("RedBoxResultPanel/Tip"));
+        play.Do("click RedBoxResultPanel/WithdrawBtn");
         Assert.Equal("WithdrawPanel", Panel);
         play.Do("click WithdrawPanel/CloseBtn", "wait 0.1");
         play.RedBox();

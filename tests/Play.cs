@@ -41,7 +41,7 @@ public class Play
     public static Ball Held { get { return Running.currentBall; } }
     public static string Panel { get { var p = Find<GameViewController>().GetCurrentPanel(); return p ? p.name : null; } }
     public static int Id(Component c) { return c.gameObject.GetInstanceID(); }
-    public static Ball[] Balls(int number) { return UnityEngine.Object.FindObjectsOfType<Ball>().Where(b => b.number == number && b.name != "GoalBall").ToArray(); }
+    public static Ball[] Balls(int number) { return UnityEngine.Object.FindObjectsOfType<Ball>().Where(b => b.number == number && b.name != "GoalBall" && b != Running.currentBall).ToArray(); }
 
     /// <summary>A ball of the game's own making, resting at x on the floor.</summary>
     public Ball Spawn(int number, float x)
