@@ -387,6 +387,7 @@ public class JobTests
         Assert.Equal("最高 0", Text("BestScoreText"));
         Assert.True(GameManager.MusicOn);
         Assert.NotEqual(user, GameManager.LocalUserName);
+        System.IO.File.Delete(prefs);
     }
 
     [Fact]

@@ -234,7 +234,7 @@ namespace UnityEngine
         }
 
         /// <summary>The nearest enabled collider under a screen point.</summary>
-        public static Collider ColliderAt(Vector3 screen)
+        static Collider ColliderAt(Vector3 screen)
         {
             var camera = Camera.main;
             if (camera == null) return null;
