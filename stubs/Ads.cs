@@ -102,8 +102,7 @@ namespace AnyThinkAds.Api
     public class ATSize
     {
         public int width, height;
-        public bool usesPixel;
-        public ATSize(int width, int height, bool usesPixel) { this.width = width; this.height = height; this.usesPixel = usesPixel; }
+        public ATSize(int width, int height, bool usesPixel) { this.width = width; this.height = height; }
     }
 
     public static class ATBannerAdLoadingExtra
@@ -167,8 +166,7 @@ namespace AnyThinkAds.Api
 
     public class ATNativeItemProperty
     {
-        public int x, y, width, height, textSize;
-        public string backgroundColor, textColor;
+        public int x, y, width, height;
 
         public ATNativeItemProperty(int x, int y, int width, int height, string backgroundColor, string textColor, int textSize)
         {
@@ -176,9 +174,6 @@ namespace AnyThinkAds.Api
             this.y = y;
             this.width = width;
             this.height = height;
-            this.backgroundColor = backgroundColor;
-            this.textColor = textColor;
-            this.textSize = textSize;
         }
     }
 

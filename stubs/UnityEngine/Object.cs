@@ -35,7 +35,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object other) { return other is Object o && this == o; }
         public override int GetHashCode() { return m_Id; }
-        public override string ToString() { return name; }
 
         public static void Destroy(Object obj) { Engine.s_ToDestroy.Add(obj); }
 

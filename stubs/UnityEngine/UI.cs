@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
@@ -51,7 +50,7 @@ namespace UnityEngine.UI
             var p = eventData.position;
             resultAppendList.AddRange(Engine.Hierarchy(gameObject, false).Reverse()
                 .SelectMany(g => g.m_Components.OfType<Graphic>())
-                .Where(g => g.enabled && g.raycastTarget && g.transform is RectTransform r
+                .Where(g => g.enabled && g.transform is RectTransform r
                     && System.Math.Abs(p.x - r.position.x) <= r.sizeDelta.x / 2 && System.Math.Abs(p.y - r.position.y) <= r.sizeDelta.y / 2)
                 .Select(g => new RaycastResult { gameObject = g.gameObject }));
         }
