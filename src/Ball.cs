@@ -77,6 +77,7 @@ public class Ball : MonoBehaviour
         // Replaced, not kept, so the new collider fits the rainbow sprite.
         Destroy(m_Collider);
         m_Collider = ballSpriteRenderer.gameObject.AddComponent<SphereCollider>();
+        m_Collider.material = FindObjectOfType<GameSettings>().physicMaterial;
 
         //shadow scale
         float ballWidth = ballSpriteRenderer.sprite.rect.width;

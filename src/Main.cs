@@ -301,15 +301,16 @@ public class Main : MonoBehaviour
         // the next ShowRewardAd.
         m_RewardedAdEventKey = eventKey;
 
-        ATRewardedVideo.Instance.showAd(k_RewardId);
-        // Checked after showAd, so a missing ad produces the notice and a reload rather than a
+        // Checked before showAd, so a missing ad produces the notice and a reload rather than a
         // silent no-op.
         if (!ATRewardedVideo.Instance.hasAdReady(k_RewardId))
         {
             // 広告が準備できていないのでロード
             NativeMethods.Alter("广告尚未加载成功，请稍后重试");
             LoadRewardAd();
+            return;
         }
+        ATRewardedVideo.Instance.showAd(k_RewardId);
     }
 
 

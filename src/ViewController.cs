@@ -18,22 +18,22 @@ public class ViewController : MonoBehaviour
             
             if (m_Top != null)
             {
-                // Moves down by the lower safe inset in canvas units.
-                m_Top.GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, Screen.safeArea.yMin * scale);
+                // Moves down by the inset above the safe area in canvas units.
+                m_Top.GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, (Screen.height - Screen.safeArea.yMax) * scale);
             }
 
             if (m_Body != null)
             {
-                m_Body.GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, Screen.safeArea.yMin * scale);
+                m_Body.GetComponent<RectTransform>().anchoredPosition -= new Vector2(0, (Screen.height - Screen.safeArea.yMax) * scale);
                 // Puts the body's lower-left corner back on its anchors after the shift.
                 m_Body.GetComponent<RectTransform>().offsetMin = Vector2.zero;
             }
 
             if (m_Bottom != null)
             {
-                // Moves up by the inset above the safe area.
+                // Moves up by the lower safe inset.
                 m_Bottom.GetComponent<RectTransform>().anchoredPosition +=
-                    new Vector2(0, (Screen.height - Screen.safeArea.yMax) * scale);
+                    new Vector2(0, Screen.safeArea.yMin * scale);
             }
         }
     }

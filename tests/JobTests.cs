@@ -332,6 +332,7 @@ public class JobTests
         Assert.Contains("YolooEvents.onRewardedAdReward(red_ingame)", log);
         Assert.Contains("Functions.OpenRedEnvelope(red_ingame)", log);
         Assert.Contains("[ads] load rewarded YOUR_REWARDED_PLACEMENT_ID: no fill", log);
+        Assert.DoesNotContain("Functions.Alter(", log);
         log = play.Do("click RedBoxPanel/OpenBtn");
         Assert.Contains("Functions.Alter(广告尚未加载成功，请稍后重试)", log);
         Assert.Contains("[ads] load rewarded", log);
@@ -360,9 +361,9 @@ public class JobTests
     {
         new Play(width: 1080, height: 2400, safeBottom: 100, safeTop: 80);
         Assert.Equal(2 * 5 * 0.562f, 2 * Camera.main.orthographicSize * Camera.main.aspect, 3);
-        Assert.Equal(2400 - 200 - 100, Go("Top").transform.position.y);
-        Assert.Equal(1200 - 100, Go("Body").transform.position.y);
-        Assert.Equal(100 + 80, Go("Bottom").transform.position.y);
+        Assert.Equal(2400 - 200 - 80, Go("Top").transform.position.y);
+        Assert.Equal(1200 - 80, Go("Body").transform.position.y);
+        Assert.Equal(100 + 100, Go("Bottom").transform.position.y);
     }
 
     [Fact]
