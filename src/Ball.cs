@@ -95,10 +95,10 @@ public class Ball : MonoBehaviour
 
     public void StartFall()
     {
-        Vector3 localPosition = transform.position;
+        Vector3 position = transform.position;
         // Z is zeroed first because UnFreeze then locks z, keeping the ball in that plane.
-        localPosition.z = 0;
-        transform.position = localPosition;
+        position.z = 0;
+        transform.position = position;
 
         m_Collider.enabled = true;
         m_IsFalling = true;

@@ -389,14 +389,14 @@ public class Game : MonoBehaviour
 
         // The counter was already raised, so the first merge reads index 0.
         var i = m_Combines - 1;
-        double der;
+        double chance;
         if (!m_IsP2)
         {
             if (i >= P1.Length)
             {
                 i = P1.Length - 1;
             }
-            der = P1[i];
+            chance = P1[i];
         }
         else
         {
@@ -404,12 +404,12 @@ public class Game : MonoBehaviour
             {
                 i = P2.Length - 1;
             }
-            der = P2[i];
+            chance = P2[i];
         }
 
         // The upper bound is exclusive, giving 0 to 98; a 100 entry always passes and a 0 entry
         // never does.
-        if (UnityEngine.Random.Range(0, 99) < der)
+        if (UnityEngine.Random.Range(0, 99) < chance)
         {
             NativeMethods.ClaimRedEnvelope("red_ingame", Level, "");
         }

@@ -108,10 +108,10 @@ public class GameViewController : ViewController
     {
         // 400 experience fills the bar: exp 100 gives 0.75, so the fill is inset by three quarters
         // of the width.
-        float absis = 1f - exp / 400f;
+        float emptyFraction = 1f - exp / 400f;
         scoreText.text = "当前分数 " + score;
         scoreTextOutline.text = scoreText.text;
-        float width = Mathf.Abs(absis * fullFillRectTransform.rect.width);
+        float width = Mathf.Abs(emptyFraction * fullFillRectTransform.rect.width);
         Vector2 destOffsetMax = new Vector2(-width, fullFillBar.offsetMax.y);
 
         fullFillBar.offsetMax = destOffsetMax;

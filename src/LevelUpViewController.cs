@@ -8,10 +8,10 @@ public class LevelUpViewController : MonoBehaviour
 
     void OnEnable()
     {
-        // Despite its name this is the vertical margin: half the screen height minus 50 pixels.
-        int xOffset = Mathf.RoundToInt(Screen.height * 0.5f - 50);
+        // The vertical margin: half the screen height minus 50 pixels.
+        int yOffset = Mathf.RoundToInt(Screen.height * 0.5f - 50);
         // Horizontally centred using the rescaled native width from Main.
-        Main.ShowNativeAd(new Vector2Int(Mathf.RoundToInt(Screen.width * 0.5f - Main.GetNativeAdWidth() * 0.5f), xOffset));
+        Main.ShowNativeAd(new Vector2Int(Mathf.RoundToInt(Screen.width * 0.5f - Main.GetNativeAdWidth() * 0.5f), yOffset));
 
         levelNumber.text = levelNumberShadow.text = FindObjectOfType<Game>().Level.ToString();
     }

@@ -147,9 +147,9 @@ public class Main : MonoBehaviour
             ATInterstitialAd.Instance.setListener(m_InterstitalCallback);
         }
 
-        var extraJsonString = new Dictionary<string, string>();
+        var extra = new Dictionary<string, string>();
 
-        ATInterstitialAd.Instance.loadInterstitialAd(k_InterstitalId, extraJsonString);
+        ATInterstitialAd.Instance.loadInterstitialAd(k_InterstitalId, extra);
     }
 
     public static void ShowInterstitialAd()
