@@ -38,7 +38,7 @@ public class GameManager : MonoBehaviour
             {
                 SoundOn = true;
             }
-            return PlayerPrefs.GetInt("SoundOn") == 1 ? true : false;
+            return PlayerPrefs.GetInt("SoundOn") == 1;
         }
         set
         {
@@ -54,7 +54,7 @@ public class GameManager : MonoBehaviour
             {
                 MusicOn = true;
             }
-            return PlayerPrefs.GetInt("MusicOn") == 1 ? true : false;
+            return PlayerPrefs.GetInt("MusicOn") == 1;
         }
         set
         {
@@ -70,7 +70,7 @@ public class GameManager : MonoBehaviour
             {
                 VibrateOn = true;
             }
-            return PlayerPrefs.GetInt("VibrateOn") == 1 ? true : false;
+            return PlayerPrefs.GetInt("VibrateOn") == 1;
         }
         set
         {

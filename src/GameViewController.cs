@@ -108,7 +108,7 @@ public class GameViewController : ViewController
     {
         // 400 experience fills the bar: exp 100 gives 0.75, so the fill is inset by three quarters
         // of the width.
-        float emptyFraction = 1f - exp / 400f;
+        float emptyFraction = 1f - exp / (float)Game.k_LevelUpScore;
         scoreText.text = "当前分数 " + score;
         scoreTextOutline.text = scoreText.text;
         float width = Mathf.Abs(emptyFraction * fullFillRectTransform.rect.width);

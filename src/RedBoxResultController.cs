@@ -14,8 +14,7 @@ public class RedBoxResultController : MonoBehaviour
         // Remaining amount to 100, floored at zero; e.g. a balance of 37.5 shows 62.50 and 120
         // shows 0.00.
         var amount = Mathf.Max(0, 100 - Main.Balance);
-        var tip = string.Format("再赚取{0}元即可提现", amount.ToString("0.00"));
-        tipText.text = tip.ToString();
+        tipText.text = string.Format("再赚取{0}元即可提现", amount.ToString("0.00"));
 
         // The native ad is centred horizontally and raised above mid-screen by 0.65 of its height;
         // e.g. a 1920 screen with a 300 ad gives y 1155.

@@ -13,8 +13,7 @@ public class WithdrawViewController : MonoBehaviour
     {
         username.text = "用户 " + GameManager.LocalUserName;
         // Uses default float formatting, unlike the two-decimal balance on the result panel.
-        var tp = string.Format("当前账户余额: {0}元", Main.Balance);
-        tip.text = tp.ToString();
+        tip.text = string.Format("当前账户余额: {0}元", Main.Balance);
         NativeMethods.Event("withdraw_display");
     }
 
